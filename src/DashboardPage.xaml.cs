@@ -29,12 +29,13 @@ namespace NovusLauncher
             SetTranslations();
             DataService.Instance.PresetListChanged += PopulateList;
             // Subscribed after the first PopulateList, so the initial fill does not run
-            // VerifyIfCanStart.
+            // VerifyIfCanStart once per mod; it runs once below for the first load order.
             CurrentPlaythrough.CollectionChanged += OnModlistChanged;
             SearchBox.TextChanged += SearchBox_TextChanged;
             // Refresh the texts when the language changes
             TranslationService.Instance.LanguageChanged += SetTranslations;
             IsImportVisible = Visibility.Visible;
+            VerifyIfCanStart();
 
             // Disable the Start button if the launcher is not placed next to the Modules folder
             try
@@ -487,7 +488,8 @@ namespace NovusLauncher
             }
         }
 
-        int _currentSelectedPresetIndex;
+        // -1 until the first PopulateList picks "Last Used", "Default" or the first preset.
+        int _currentSelectedPresetIndex = -1;
         public int CurrentSelectedPresetIndex
         {
             get
@@ -823,6 +825,7 @@ namespace NovusLauncher
             string targetName = NewPresetName.Replace(" ", "");
             preset.PresetName = targetName;
             preset.FileName = targetName;
+            preset.CreatedBy = NewPresetCreatedBy;
             preset.LastUpdated = DateTime.Now.ToString("dd/MM/yyyy");
 
             if (isExportType)
