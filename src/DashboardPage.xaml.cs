@@ -22,8 +22,8 @@ namespace NovusLauncher
             HiddenItems = new List<ModuleItem>();
             InitializeComponent();
             DataContext = this;
-            PopulateList();
             MissingModList = new List<MissingMod>();
+            PopulateList();
             IsSavePresetPanelVisible = Visibility.Collapsed;
             IsModListVisible = Visibility.Visible;
             SetTranslations();
