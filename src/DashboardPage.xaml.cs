@@ -792,6 +792,11 @@ namespace NovusLauncher
         /// </summary>
         private void ExportOrSaveButton_Click(object sender, RoutedEventArgs e)
         {
+            // The name box starts empty (null). Without a name the panel stays open.
+            if (string.IsNullOrWhiteSpace(NewPresetName))
+            {
+                return;
+            }
             Preset preset = PresetOptionList[CurrentSelectedPresetIndex];
             var oldLoadOrder = preset.LoadOrder;
             List<PresetModItem> newLoadOrder = new List<PresetModItem>();

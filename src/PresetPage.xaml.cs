@@ -483,7 +483,9 @@ namespace NovusLauncher
             ListBox listBox = sender as ListBox;
 
             UpdatePresetLoadOrderList(listBox.SelectedIndex);
-            CanDelete = true;
+            // A cleared selection (the list is reloaded after import, save or delete) leaves
+            // SelectedPreset stale, so nothing is deletable until a preset is picked again.
+            CanDelete = listBox.SelectedIndex != -1;
             IsModSelected = false;
 
             // Only an exact, case-sensitive match blocks deletion, e.g. "default" stays deletable.
@@ -581,13 +583,13 @@ namespace NovusLauncher
         private void ImportPreset(string filename)
         {
             Preset preset = null;
-            // A plain substring test on the full path. "a.xml.bak" goes to the XML reader, "A.XML"
-            // matches neither branch, and a path containing both strings goes to XML.
-            if (filename.Contains(".xml"))
+            // A case-insensitive substring test on the full path. "a.xml.bak" goes to the XML
+            // reader, "A.XML" too, and a path containing both strings goes to XML.
+            if (filename.Contains(".xml", StringComparison.OrdinalIgnoreCase))
             {
                 preset = ModuleHelper.ReadPreset(filename, null);
             } 
-            else if (filename.Contains(".csv"))
+            else if (filename.Contains(".csv", StringComparison.OrdinalIgnoreCase))
             {
                 preset = ModuleHelper.ReadFromCSV(filename, null);
             }
@@ -672,7 +674,7 @@ namespace NovusLauncher
             else
             {
                 InformationSnackbar.Timeout = 4000;
-                InformationSnackbar.Show("Oopps", TranslationService.Instance.GetTranslatedText("preset_deletedoops"), SymbolRegular.Checkmark20, ControlAppearance.Danger);
+                InformationSnackbar.Show("Oopps", TranslationService.Instance.GetTranslatedText("preset_deletedoops"), SymbolRegular.ErrorCircle20, ControlAppearance.Danger);
             }
         }
 
@@ -697,7 +699,7 @@ namespace NovusLauncher
         }
         /// <summary>
         /// The paste handler runs before the TextBox changes, so the new value is built by
-        /// inserting the pasted text at the caret and trimming it.
+        /// putting the pasted text in place of the selection (or at the caret) and trimming it.
         /// </summary>
         private void OnPaste(object sender, DataObjectPastingEventArgs e)
         {
@@ -708,15 +710,16 @@ namespace NovusLauncher
             string text = e.SourceDataObject.GetData(System.Windows.DataFormats.UnicodeText) as string;
             Wpf.Ui.Controls.TextBox without_a_zero = sender as Wpf.Ui.Controls.TextBox;
             // Trimmed before storing, e.g. pasting " 2.0 " into an empty box stores "2.0".
-            var full = (without_a_zero.Text.Insert(without_a_zero.CaretIndex, text)).Trim();
+            var full = (without_a_zero.Text.Remove(without_a_zero.SelectionStart, without_a_zero.SelectionLength).Insert(without_a_zero.SelectionStart, text)).Trim();
             UpdateText(full, without_a_zero);
 
         }
 
         /// <summary>
         /// PreviewTextInput fires before the character lands, so Text lacks e.Text and the new
-        /// value is built here. For example, Text "1." with the caret at 2 and input "5" gives
-        /// "1.5". The input is not marked handled, so the box still shows it.
+        /// value is built here, with the input in place of the selection. For example, Text "1."
+        /// with the caret at 2 and input "5" gives "1.5". The input is not marked handled, so the
+        /// box still shows it.
         /// </summary>
         private void OnInputToInputBox(object sender, TextCompositionEventArgs e)
         {
@@ -725,8 +728,23 @@ namespace NovusLauncher
             {
                 return;
             }
-            var full = (without_a_zero.Text.Insert(without_a_zero.CaretIndex, e.Text)).Trim();
+            var full = (without_a_zero.Text.Remove(without_a_zero.SelectionStart, without_a_zero.SelectionLength).Insert(without_a_zero.SelectionStart, e.Text)).Trim();
             UpdateText(full, without_a_zero);
+        }
+
+        /// <summary>
+        /// Backspace, Delete and Cut raise no PreviewTextInput, so a change that only removes text
+        /// is stored from the new Text. Only while the box has keyboard focus, so the bound value
+        /// being blanked or replaced from code does not reach the mod item.
+        /// </summary>
+        private void OnTextRemovedFromInputBox(object sender, TextChangedEventArgs e)
+        {
+            Wpf.Ui.Controls.TextBox without_a_zero = sender as Wpf.Ui.Controls.TextBox;
+            if (without_a_zero == null || !without_a_zero.IsKeyboardFocused || e.Changes.Any(change => change.AddedLength > 0))
+            {
+                return;
+            }
+            UpdateText(without_a_zero.Text.Trim(), without_a_zero);
         }
 
         /// <summary>

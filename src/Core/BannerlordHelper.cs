@@ -171,8 +171,9 @@ namespace NovusLauncher.Core
                 string filePath = documentsFolderPath + @"\Mount and Blade II Bannerlord\Configs\BannerlordConfig.txt";
                 return File.ReadAllText(filePath, Encoding.UTF8);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Instance.Error(ex, new string[] { "Cannot get bannerlord config files" });
                 return "";
             }
         }
