@@ -708,10 +708,10 @@ namespace NovusLauncher
                 return;
 
             string text = e.SourceDataObject.GetData(System.Windows.DataFormats.UnicodeText) as string;
-            Wpf.Ui.Controls.TextBox without_a_zero = sender as Wpf.Ui.Controls.TextBox;
+            Wpf.Ui.Controls.TextBox textBox = sender as Wpf.Ui.Controls.TextBox;
             // Trimmed before storing, e.g. pasting " 2.0 " into an empty box stores "2.0".
-            var full = (without_a_zero.Text.Remove(without_a_zero.SelectionStart, without_a_zero.SelectionLength).Insert(without_a_zero.SelectionStart, text)).Trim();
-            UpdateText(full, without_a_zero);
+            var full = (textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, text)).Trim();
+            UpdateText(full, textBox);
 
         }
 
@@ -723,13 +723,13 @@ namespace NovusLauncher
         /// </summary>
         private void OnInputToInputBox(object sender, TextCompositionEventArgs e)
         {
-            Wpf.Ui.Controls.TextBox without_a_zero = sender as Wpf.Ui.Controls.TextBox;
-            if (without_a_zero == null)
+            Wpf.Ui.Controls.TextBox textBox = sender as Wpf.Ui.Controls.TextBox;
+            if (textBox == null)
             {
                 return;
             }
-            var full = (without_a_zero.Text.Remove(without_a_zero.SelectionStart, without_a_zero.SelectionLength).Insert(without_a_zero.SelectionStart, e.Text)).Trim();
-            UpdateText(full, without_a_zero);
+            var full = (textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text)).Trim();
+            UpdateText(full, textBox);
         }
 
         /// <summary>
@@ -739,12 +739,12 @@ namespace NovusLauncher
         /// </summary>
         private void OnTextRemovedFromInputBox(object sender, TextChangedEventArgs e)
         {
-            Wpf.Ui.Controls.TextBox without_a_zero = sender as Wpf.Ui.Controls.TextBox;
-            if (without_a_zero == null || !without_a_zero.IsKeyboardFocused || e.Changes.Any(change => change.AddedLength > 0))
+            Wpf.Ui.Controls.TextBox textBox = sender as Wpf.Ui.Controls.TextBox;
+            if (textBox == null || !textBox.IsKeyboardFocused || e.Changes.Any(change => change.AddedLength > 0))
             {
                 return;
             }
-            UpdateText(without_a_zero.Text.Trim(), without_a_zero);
+            UpdateText(textBox.Text.Trim(), textBox);
         }
 
         /// <summary>
