@@ -71,7 +71,7 @@ namespace NovusLauncher
         {
             var oldSelectedIndex = CurrentSelectedPresetIndex;
             // Detach the handler while the preset list is cleared and refilled. Otherwise the
-            // index changes during the rebuild would run UpdatePlaytrough on a half-built list.
+            // index changes during the rebuild would run UpdatePlaythrough on a half-built list.
             PresetListComboBox.SelectionChanged -= Preset_SelectionChanged;
 
             if (ModItemList != null)
@@ -104,7 +104,7 @@ namespace NovusLauncher
                 ModItemList.Add(item);
             }
 
-            // Clear before UpdatePlaytrough runs. UpdatePlaytrough moves everything still in
+            // Clear before UpdatePlaythrough runs. UpdatePlaythrough moves everything still in
             // CurrentPlaythrough back into ModItemList, which has just been refilled from AllMods,
             // so those mods would be listed twice.
             CurrentPlaythrough.Clear();
@@ -159,7 +159,7 @@ namespace NovusLauncher
 
             // Called directly because the selection handler is detached during the rebuild, and
             // setting the bound index does not load the preset.
-            UpdatePlaytrough(CurrentSelectedPresetIndex);
+            UpdatePlaythrough(CurrentSelectedPresetIndex);
             BasicHelper.Sort(ModItemList, (a, b) => a.Name.CompareTo(b.Name));
         }
 
@@ -180,10 +180,10 @@ namespace NovusLauncher
             {
                 // Only required dependencies are checked. Optional ones are ignored, and a mod
                 // never satisfies its own dependency.
-                foreach (var dependec in item.DependedModules)
+                foreach (var dependency in item.DependedModules)
                 {
                     //is not optional
-                    if (!dependec.IsOptional)
+                    if (!dependency.IsOptional)
                     {
                         bool hasFound = false;
                         foreach (var item2 in CurrentPlaythrough)
@@ -192,25 +192,25 @@ namespace NovusLauncher
 
                             // A dependency is satisfied by Id anywhere in the load order. Its
                             // position relative to the dependent mod is not checked.
-                            if (dependec.Id == item2.Id)
+                            if (dependency.Id == item2.Id)
                             {
                                 hasFound = true;
 
                                 //check version
-                                if (dependec.HasVersionRequirement)
+                                if (dependency.HasVersionRequirement)
                                 {
                                     // A version mismatch only builds a warning text and does not
                                     // disable Play. Only a missing required mod does that.
-                                    if (dependec.DependentVersion != item2.Version)
+                                    if (dependency.DependentVersion != item2.Version)
                                     {
                                         warningItem.Add(
                                             TranslationService.Instance.GetTranslatedText(
                                                 "dashboard_warning",
                                                 item.Name,
-                                                dependec.Id,
-                                                dependec.Id,
+                                                dependency.Id,
+                                                dependency.Id,
                                                 item2.Version,
-                                                dependec.DependentVersion
+                                                dependency.DependentVersion
                                             )
                                         );
 
@@ -223,7 +223,7 @@ namespace NovusLauncher
 
                         if (!hasFound)
                         {
-                            missingItemGuid.Add(TranslationService.Instance.GetTranslatedText("dashboard_require", item.Name, dependec.Id, dependec.Id));
+                            missingItemGuid.Add(TranslationService.Instance.GetTranslatedText("dashboard_require", item.Name, dependency.Id, dependency.Id));
                         }
                     }
                 }
@@ -302,11 +302,11 @@ namespace NovusLauncher
             }
 
             // The load order is rebuilt from the chosen preset before the bound index is updated.
-            UpdatePlaytrough(it);
+            UpdatePlaythrough(it);
             CurrentSelectedPresetIndex = it;
         }
 
-        private void UpdatePlaytrough(int it)
+        private void UpdatePlaythrough(int it)
         {
             // With no presets there is nothing to load, so the load order is just emptied.
             if (PresetOptionList == null || PresetOptionList.Count == 0)
@@ -835,7 +835,7 @@ namespace NovusLauncher
 
             if (isExportType)
             {
-                ModuleHelper.SavePreseWithDialog(preset.FileName, preset);
+                ModuleHelper.SavePresetWithDialog(preset.FileName, preset);
             }
             else
             {

@@ -40,12 +40,12 @@ namespace NovusLauncher.Core
                 string strExecutable = BannerlordHelper.GetExecutable();
                 // Each id is followed by '*', so mods with ids A and B give "/singleplayer
                 // _MODULES_*A*B*_MODULES_"; an empty list gives "_MODULES_*_MODULES_".
-                string strAddtionalArguments = "";
+                string strAdditionalArguments = "";
                 foreach (ModuleItem module in mods)
                 {
-                    strAddtionalArguments += module.Id + "*";
+                    strAdditionalArguments += module.Id + "*";
                 }
-                string arguments = String.Format("/singleplayer _MODULES_*{0}_MODULES_", strAddtionalArguments);
+                string arguments = String.Format("/singleplayer _MODULES_*{0}_MODULES_", strAdditionalArguments);
                 Dictionary<string, string> configs = ModuleHelper.ReadSystemConfig();
                 // Only the exact lowercase value "true" turns on cheat mode; a missing key or any
                 // other value leaves it off.

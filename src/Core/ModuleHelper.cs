@@ -99,7 +99,7 @@ namespace NovusLauncher.Core
             return WritePreset(Path.Combine(PresetsPath, name + ".xml"), preset);
         }
 
-        public static void SavePreseWithDialog(string name, Preset preset)
+        public static void SavePresetWithDialog(string name, Preset preset)
         {
             SaveFileDialog dialog = new SaveFileDialog
             {
