@@ -166,7 +166,7 @@ namespace NovusLauncher
         private void VerifyIfCanStart()
         {
             bool tempCanStart = true;
-            List<string> missingItemGuid = new List<string>();
+            List<string> missingItemTexts = new List<string>();
             List<string> warningItem = new List<string>();
 
             // An empty load order cannot start. This return leaves ExplainedDisable unchanged.
@@ -223,7 +223,7 @@ namespace NovusLauncher
 
                         if (!hasFound)
                         {
-                            missingItemGuid.Add(TranslationService.Instance.GetTranslatedText("dashboard_require", item.Name, dependency.Id, dependency.Id));
+                            missingItemTexts.Add(TranslationService.Instance.GetTranslatedText("dashboard_require", item.Name, dependency.Id, dependency.Id));
                         }
                     }
                 }
@@ -232,12 +232,12 @@ namespace NovusLauncher
 
             // Each missing dependency adds one line to ExplainedDisable, so two missing mods give
             // two lines.
-            if (missingItemGuid.Count > 0)
+            if (missingItemTexts.Count > 0)
             {
                 tempCanStart = false;
                 ExplainedDisable = "";
 
-                foreach (var item in missingItemGuid)
+                foreach (var item in missingItemTexts)
                 {
                     ExplainedDisable += item + "\n";
                 }
@@ -295,18 +295,18 @@ namespace NovusLauncher
         {
             // SelectedIndex is -1 while the list is cleared. That, or an index past the end, falls
             // back to preset 0.
-            int it = (sender as ComboBox).SelectedIndex;
-            if (it >= PresetOptionList.Count || it == -1)
+            int index = (sender as ComboBox).SelectedIndex;
+            if (index >= PresetOptionList.Count || index == -1)
             {
-                it = 0;
+                index = 0;
             }
 
             // The load order is rebuilt from the chosen preset before the bound index is updated.
-            UpdatePlaythrough(it);
-            CurrentSelectedPresetIndex = it;
+            UpdatePlaythrough(index);
+            CurrentSelectedPresetIndex = index;
         }
 
-        private void UpdatePlaythrough(int it)
+        private void UpdatePlaythrough(int index)
         {
             // With no presets there is nothing to load, so the load order is just emptied.
             if (PresetOptionList == null || PresetOptionList.Count == 0)
@@ -324,7 +324,7 @@ namespace NovusLauncher
             CurrentPlaythrough.Clear();
             MissingModList = new List<MissingMod>();
 
-            Preset preset = PresetOptionList[it];
+            Preset preset = PresetOptionList[index];
             // Work on a snapshot because matching entries are removed from ModItemList inside the
             // loop.
             var curModList = ModItemList.ToArray();
@@ -748,31 +748,31 @@ namespace NovusLauncher
             }
         }
 
-        string dashboard_importmod;
+        string import_mod;
         public string ModImportText
         {
             get
             {
-                return dashboard_importmod;
+                return import_mod;
             }
             set
             {
-                dashboard_importmod = value;
+                import_mod = value;
                 OnPropertyChanged();
             }
         }
 
 
-        string dashboard_search;
+        string search_placeholder;
         public string SearchText
         {
             get
             {
-                return dashboard_search;
+                return search_placeholder;
             }
             set
             {
-                dashboard_search = value;
+                search_placeholder = value;
                 OnPropertyChanged();
             }
         }
@@ -943,8 +943,8 @@ namespace NovusLauncher
 
             // A snapshot is needed because non-matching items are removed from ModItemList while
             // iterating.
-            var modItemString = ModItemList.ToArray();
-            foreach (var item in modItemString)
+            var modItems = ModItemList.ToArray();
+            foreach (var item in modItems)
             {
                 var id = item.Id.ToLower().Replace(" ", "");
                 var name = item.Name.ToLower().Replace(" ", "");
@@ -1008,9 +1008,9 @@ namespace NovusLauncher
         /// </summary>
         public bool ArchiveContainsAny(string main, params string[] searched)
         {
-            foreach (var replace in searched)
+            foreach (var substring in searched)
             {
-                if (main.Contains(replace))
+                if (main.Contains(substring))
                     return true;
             }
 
@@ -1023,10 +1023,10 @@ namespace NovusLauncher
             {
                 // Only the first dropped path is installed. Folder or file is decided from its
                 // attributes.
-                var rawData = ((string[])e.Data.GetData(DataFormats.FileDrop)).First();
-                var isFolder = (File.GetAttributes(rawData) & FileAttributes.Directory) == FileAttributes.Directory;
+                var droppedPath = ((string[])e.Data.GetData(DataFormats.FileDrop)).First();
+                var isFolder = (File.GetAttributes(droppedPath) & FileAttributes.Directory) == FileAttributes.Directory;
 
-                TryToInstallMod(isFolder, rawData);
+                TryToInstallMod(isFolder, droppedPath);
             }
         }
 
