@@ -933,8 +933,6 @@ namespace NovusLauncher
             BasicHelper.Sort(ModItemList, (a, b) => a.Name.CompareTo(b.Name));
             HiddenItems.Clear();
 
-            HiddenItems.Clear();
-
             //if value equals default, don't process
             if (str == searchDefault || str == "search") return;
 
